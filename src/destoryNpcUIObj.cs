@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Utility;
+/// <summary>
+/// Dragging this onto a hero's UI object dismisses that hero.
+/// </summary>
+public class DestoryNpcUIObj : UIDragDropItem
+{
+    Transform oldp;
+    Vector3 oldVec3;
+    protected override void OnDragStart()
+    {
+        oldp = transform.parent;
+        oldVec3 = transform.localPosition;
+        base.OnDragStart();
+    }
+    protected override void OnDragDropRelease(GameObject surface)
+    {
+        base.OnDragDropRelease(surface);
+        NPCUIobj npcObj = surface.GetComponent<NPCUIobj>();
+        // Always snaps back to where the drag began, whether or not a hero was hit.
+        transform.parent = oldp;
+        transform.localPosition = oldVec3;
+        PowerGroupEntity groupEntity = GameControler.Instance.playerGourp;
+        // The ContainsKey check means the remove and DestoryHero event happen only for heroes
+        // still in the group.
+        if (npcObj != null && groupEntity.npcMap.ContainsKey(npcObj.owner.guid))
+        {
+            GameControler.Instance.playerGourp.npcMap.Remove(npcObj.owner.guid);
+            EventManager.Instance.DispatchEvent(EventID.DestoryHero, npcObj.owner.guid);
+
+        }
+    }
+}
