@@ -1,5 +1,4 @@
 using UnityEngine;
-using JsonConfigData;
 using System.Collections.Generic;
 using System;
 using Utility;
@@ -15,6 +14,15 @@ public class ChooseNpcPanel : MonoBehaviour
     public float maxTime = 30;
     public void OpenPanel()
     {
+        heros = new List<NpcEntity>();
+        for (int i = 0; i < objs.Count; i++)
+        {
+            heros.Add(new NpcEntity(GameControler.Instance.playerGourp, UnityEngine.Random.Range(1, GameControler.Instance.playerGourp.groupLevel * 10 + 21), 1));
+            objs[i].InitObj(heros[i]);
+        }
+        time = 0;
+        gameObject.SetActive(true);
+        GameControler.Instance.isStop = true;
     }
     public void ClickObj( NpcEntity hero)
     {

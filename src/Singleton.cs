@@ -3,7 +3,6 @@ using System.IO;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 using System;
-using UnityEngine.Networking;
 using System.Collections;
 using Utility;
 /// <summary>
