@@ -152,7 +152,8 @@ namespace Host
             for (int c = 0; c < go.transform.childCount; c++)
             {
                 Transform child = go.transform.GetChild(c);
-                if (child.gameObject.activeSelf)
+                // The game parks unused cards at (10000, 10000, 10000), off the screen.
+                if (child.gameObject.activeSelf && child.localPosition.x != 10000)
                 {
                     Show(child.gameObject, path + "/" + Name(child), output);
                 }

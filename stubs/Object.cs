@@ -91,7 +91,7 @@ internal static class Ser
         var list = new List<FieldInfo>();
         for (Type k = t; k != null; k = k.BaseType)
         {
-            list.AddRange(k.GetFields(All).Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized
+            list.AddRange(k.GetFields(All).Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute))
                 && !f.IsInitOnly && IsSerializable(f.FieldType) && !list.Any(x => x.Name == f.Name)));
         }
         return list.ToArray();
