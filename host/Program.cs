@@ -44,7 +44,7 @@ namespace Host
     /// </summary>
     public static class Commands
     {
-        public const float FrameTime = 0.1f;
+        public const float FrameTime = 1f / 60;
 
         public static void Run(GameObject root, string line, TextWriter output)
         {

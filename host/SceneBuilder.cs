@@ -107,6 +107,7 @@ namespace Host
         {
             NPCUIobj card = Prefab<NPCUIobj>(prefabs, "NPCUIobj");
             GameObject go = card.gameObject;
+            go.AddComponent<UIWidget>();
             card.stars = Many<UISprite>(go, "star", 3);
             card.eventobj = Child(go, "eventobj");
             card.eventobj.tag = "NpcEventObj";

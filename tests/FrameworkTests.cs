@@ -21,11 +21,11 @@ public class FrameworkTests
         TimerManager.Instance.AddTimer(0.25f, () => fired++, Timer.TimerType.GameTimeUpdate, 2);
         TimerManager.Instance.RemoveTimer(TimerManager.Instance.AddTimer(0.1f, () => removed++, Timer.TimerType.GameTimeUpdate));
         TimerManager.Instance.RemoveTimer(null);
-        World.Frames(2);
+        World.Frames(2, 0.1f);
         Assert.Equal(0, fired);
-        World.Frames(1);
+        World.Frames(1, 0.1f);
         Assert.Equal(1, fired);
-        World.Frames(10);
+        World.Frames(10, 0.1f);
         Assert.Equal(2, fired);
         Assert.Equal(0, removed);
     }
@@ -126,10 +126,10 @@ public class FrameworkTests
         audio.SetVolume(0.5f);
         Assert.Equal(0.5f, hit.source.volume);
         Assert.False(late.source.isPlaying);
-        World.Frames(3);
+        World.Frames(3, 0.1f);
         Assert.True(late.source.isPlaying);
         hit.AddCallBack(() => ended++);
-        World.Frames(4);
+        World.Frames(4, 0.1f);
         Assert.Equal(1, ended);
         Assert.False(hit.isPlay || hit.source.isPlaying);
         audio.StopAudion("late");

@@ -102,7 +102,7 @@ public class GameTests
         Assert.Equal("铁血(3/3)", World.Get<UILabel>(Main + "/nameLabel").text);
         Assert.False(Clock.isStop);
         Assert.True(World.Find(Main + "/GuidPanel/GuideClickBackground").activeSelf);
-        World.Frames(3);
+        World.Frames(13);
         World.Do("call " + Main + " Click_BackGroud");
         Assert.False(World.Find(Main + "/GuidPanel/GuideClickBackground").activeSelf);
         Assert.True(World.Find(Main + "/GuidPanel/GuideSetting").activeSelf);
@@ -119,22 +119,21 @@ public class GameTests
         NewGame();
         Group.groupLevel = 10;
         ulong day = Clock.gameTime;
-        World.Frames(20, 0.03f);
-        Assert.Equal(day + 20, Clock.gameTime);
-        Clock.speedX = 2;
-        World.Frames(20, 0.03f);
-        Assert.Equal(day + 30, Clock.gameTime);
-        Clock.isStop = true;
-        World.Frames(20, 0.03f);
-        Assert.Equal(day + 30, Clock.gameTime);
-        Clock.isStop = false;
+        World.Frames(15);
+        Assert.Equal(day + 15, Clock.gameTime);
+        World.Do("call " + Main + " Click_Setting", "call " + Main + "/SettingPanel Click_TimeSpeed0");
+        World.Frames(15);
+        Assert.Equal(day + 15, Clock.gameTime);
+        World.Do("call " + Main + "/SettingPanel ClosePanel");
+        World.Frames(15);
+        Assert.Equal(day + 17, Clock.gameTime);
         World.Do("call " + Main + " Click_BackGroud", "call " + Main + " Click_BackGroud");
-        Assert.Equal(day + 31, Clock.gameTime);
+        Assert.Equal(day + 18, Clock.gameTime);
         Clock.isStop = true;
-        World.Frames(3);
+        World.Frames(13);
         Clock.isStop = false;
         World.Do("call " + Main + " Click_BackGroud");
-        Assert.Equal(day + 32, Clock.gameTime);
+        Assert.Equal(day + 19, Clock.gameTime);
         Clock.gameTime = 719;
         Clock.TimeRun();
         Assert.Contains("\"gameTime\":720", File.ReadAllText(Path.Combine(Application.persistentDataPath, "setting.txt")));
@@ -227,19 +226,19 @@ public class GameTests
         NpcEntity first = Hero(0), second = Hero(1), third = Hero(2);
         World.Do("call " + Grid + "/NPCUIobj(Clone) QuitEvent");
         Assert.Equal(EventState.Idle, first.eventEntity.state);
-        second.level = 12;
-        third.level = 11;
+        second.level = 11;
+        third.level = 12;
         NPCUIobj leaving = Card(first);
         World.Do("drag " + Main + "/DestoryNpcUIObj " + Grid + "/NPCUIobj(Clone)");
         Assert.False(Group.npcMap.ContainsKey(first.guid));
-        World.Frames(5);
-        Assert.NotNull(leaving.GetComponent<TweenAlpha>());
+        World.Frames(30);
+        Assert.InRange(leaving.GetComponent<UIWidget>().alpha, 0.5f, 0.9f);
         MainPanel.Instance.TimeRun();
-        World.Frames(25);
+        World.Frames(150);
         Assert.Equal(10000f, leaving.transform.localPosition.x);
         Assert.Null(leaving.GetComponent<TweenAlpha>());
-        Assert.Equal(new Vector3(0, 0, 0), Card(second).transform.localPosition);
-        Assert.Equal(new Vector3(200, 0, 0), Card(third).transform.localPosition);
+        Assert.Equal(new Vector3(0, 0, 0), Card(third).transform.localPosition);
+        Assert.Equal(new Vector3(200, 0, 0), Card(second).transform.localPosition);
     }
 
     [Fact]
@@ -251,7 +250,7 @@ public class GameTests
         Assert.Equal(2, Group.groupLevel);
         Assert.Equal(new[] { Clock.gameTime }, Group.recordTime);
         Assert.True(World.Find(Main + "/ChooseNpcPanel").activeSelf && Clock.isStop);
-        World.Frames(10);
+        World.Frames(60);
         Assert.Equal(10f / 30, World.Get<UISlider>(Main + "/levelSlider").value, 2);
         World.Do("click " + Main + "/ChooseNpcPanel/ChooseNpcObj1");
         Assert.Equal(4, Group.npcMap.Count);
@@ -260,9 +259,15 @@ public class GameTests
         Group.fames[1] = 10;
         Clock.TimeRun();
         Assert.True(Clock.isStop);
-        World.Frames(301);
+        World.Frames(1810);
         Assert.Equal(5, Group.npcMap.Count);
         Assert.False(Clock.isStop);
+        Group.groupLevel = 6;
+        Group.fames[1] = 60;
+        Clock.TimeRun();
+        World.Do("call " + Main + "/ChooseNpcPanel Quit");
+        Assert.False(World.Find(Main + "/ChooseNpcPanel").activeSelf || Clock.isStop);
+        Assert.Equal(5, Group.npcMap.Count);
         Group.groupLevel = 9;
         Group.fames[2] = 60;
         Clock.TimeRun();
@@ -343,7 +348,7 @@ public class GameTests
         Clock.isStop = true;
         UILabel fame = MainPanel.Instance.fameLabels[0];
         Assert.Equal("平民：0", fame.text);
-        World.Frames(20);
+        World.Frames(120);
         Assert.Equal("平民：4", fame.text);
     }
 
