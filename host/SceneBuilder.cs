@@ -173,7 +173,7 @@ namespace Host
         /// Gives each unset GameObject or Component field a child object named after the field, filling
         /// the new components the same way, and makes empty curves linear.
         /// </summary>
-        static T Fill<T>(T component, params string[] skip) where T : Component
+        public static T Fill<T>(T component, params string[] skip) where T : Component
         {
             for (Type type = component.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
             {

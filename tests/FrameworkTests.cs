@@ -105,7 +105,8 @@ public class FrameworkTests
         List<AudionSettingConfig.AudionConfig> configs = new List<AudionSettingConfig.AudionConfig>
         {
             new AudionSettingConfig.AudionConfig { audionName = "hit", audionClip = AudioClip.Create("hit", 22050, 1, 44100, false) },
-            new AudionSettingConfig.AudionConfig { audionName = "late", delayTime = 0.25f, audionClip = AudioClip.Create("late", 44100, 1, 44100, false) }
+            new AudionSettingConfig.AudionConfig { audionName = "late", delayTime = 0.25f, audionClip = AudioClip.Create("late", 44100, 1, 44100, false) },
+            new AudionSettingConfig.AudionConfig { audionName = "bgm", isLoop = true, audionClip = AudioClip.Create("bgm", 22050, 1, 44100, false) }
         };
         typeof(AudionSettingConfig).GetField("configs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(config, configs);
         AudioManager.Instance.AddAudionSettingConfig(config);
@@ -117,6 +118,7 @@ public class FrameworkTests
     {
         AudioManager audio = Audio();
         int ended = 0;
+        AudionPlayElement bgm = audio.PlayBGM("bgm");
         AudionPlayElement hit = audio.PlayAudion("hit");
         hit.AddCallBack(() => ended++);
         Assert.True(hit.isPlay && hit.source.isPlaying);
@@ -135,6 +137,9 @@ public class FrameworkTests
         audio.StopAudion("late");
         Assert.False(late.isPlay || late.source.isPlaying);
         Assert.False(audio.PlayAudion("none").isPlay);
+        Assert.True(bgm.isPlay && bgm.source.isPlaying);
+        audio.StopBgm();
+        Assert.False(bgm.isPlay || bgm.source.isPlaying);
     }
 
     [Fact]
@@ -228,5 +233,113 @@ public class FrameworkTests
         }
         Assert.Equal(12, area, 3);
         Assert.False(MathTool.IsPointInPolygon(new Vector2(1, 3), shape.ToList()));
+    }
+
+    [Fact]
+    public void GetOrAddComponentKeepsOrAddsAndWalkVisitsEveryChild()
+    {
+        GameObject root = new GameObject("root");
+        UILabel label = root.AddComponent<UILabel>();
+        label.enabled = false;
+        Assert.Same(label, root.transform.GetOrAddComponent<UILabel>());
+        Assert.False(label.enabled);
+        Assert.Same(label, root.transform.GetOrAddComponent<UILabel>(true));
+        Assert.True(label.enabled);
+        label.enabled = false;
+        Assert.Same(label, root.GetOrAddComponent<UILabel>());
+        Assert.True(label.enabled);
+        Camera camera = root.transform.GetOrAddComponent<Camera>();
+        Assert.Same(camera, Assert.Single(root.GetComponents<Camera>()));
+        GameObject a = new GameObject("a");
+        a.transform.SetParent(root.transform);
+        new GameObject("a1").transform.SetParent(a.transform);
+        new GameObject("a2").transform.SetParent(a.transform);
+        new GameObject("b").transform.SetParent(root.transform);
+        List<string> visited = new List<string>();
+        root.walk(go => visited.Add(go.name));
+        Assert.Equal(new[] { "root", "a", "a1", "a2", "b" }, visited);
+    }
+
+    [Fact]
+    public void FindShaderRebindsEveryMaterialOfInactiveChildrenToo()
+    {
+        GameObject model = new GameObject("model");
+        model.SetActive(false);
+        GameObject part = new GameObject("part");
+        part.transform.SetParent(model.transform);
+        part.SetActive(false);
+        Material material = new Material(Shader.Find("Unlit/Texture"));
+        Shader before = material.shader;
+        part.AddComponent<MeshRenderer>().sharedMaterials = new[] { null, material };
+        model.AddComponent<FindShader>();
+        model.SetActive(true);
+        Assert.NotSame(before, material.shader);
+        Assert.Equal("Unlit/Texture", material.shader.name);
+    }
+
+    [Fact]
+    public void SpaceEntityLinksThePointsUnderItsFirstChild()
+    {
+        SpaceEntity space = new GameObject("space").AddComponent<SpaceEntity>();
+        space.points = new List<SpacePoint>();
+        GameObject holder = new GameObject("points");
+        holder.transform.SetParent(space.transform);
+        SpacePoint[] points = { new GameObject("p0").AddComponent<SpacePoint>(), new GameObject("p1").AddComponent<SpacePoint>() };
+        foreach (SpacePoint point in points)
+        {
+            point.transform.SetParent(holder.transform);
+        }
+        World.Frames(1, 0.1f);
+        Assert.Equal(points, space.points);
+        Assert.All(points, point => Assert.Same(space, point.parentEntity));
+    }
+
+    [Fact]
+    public void TechObjShowsItsOwnersProgressLevelColoursAndHead()
+    {
+        World.Start();
+        TechObj tech = Host.SceneBuilder.Fill(new GameObject("tech").AddComponent<TechObj>());
+        NpcEntity owner = new NpcEntity(new PowerGroupEntity(), 50, 25);
+        owner.eventEntity = new EventEntity(owner, EventState.Training, 12);
+        owner.eventEntity.time = 30;
+        tech.owner = owner;
+        tech.RefreshObj();
+        Assert.Equal(0.25f, tech.slider.value);
+        Assert.Equal(("25", owner.hp.ToString()), (tech.heroLabel.text, tech.hpLabel.text));
+        Assert.Equal((NGUIText.ParseColor24("FFFFFF", 0), NGUIText.ParseColor24("A8B4C0", 0)), (tech.heroSprite.gradientTop, tech.heroSprite.gradientBottom));
+        Assert.True(tech.heroobj.activeSelf);
+        Assert.Equal("HeadIcon_m" + owner.mouseid, tech.headicon_mouse.spriteName);
+        tech.owner = null;
+        tech.RefreshObj();
+        Assert.Equal(0f, tech.slider.value);
+        Assert.False(tech.heroobj.activeSelf);
+    }
+
+    [Fact]
+    public void TechDragObjGoesBackWhereItWasWhenDropped()
+    {
+        GameObject slot = new GameObject("slot"), table = new GameObject("table");
+        TechDragObj item = new GameObject("item").AddComponent<TechDragObj>();
+        item.transform.SetParent(slot.transform);
+        item.transform.localPosition = new Vector3(5, 6, 0);
+        item.gameObject.SendMessage("OnDragStart");
+        item.transform.SetParent(table.transform);
+        item.transform.localPosition = new Vector3(40, 0, 0);
+        UICamera.hoveredObject = table;
+        item.gameObject.SendMessage("OnDragEnd");
+        UICamera.hoveredObject = null;
+        Assert.Same(slot.transform, item.transform.parent);
+        Assert.Equal(new Vector3(5, 6, 0), item.transform.localPosition);
+    }
+
+    [Fact]
+    public void JsonLoaderLogsEveryNameOfEveryList()
+    {
+        List<string> logged = new List<string>();
+        Application.logMessageReceived += (text, stack, type) => logged.Add(text);
+        JsonLoader loader = new GameObject("loader").AddComponent<JsonLoader>();
+        loader.m_textAsset = new TextAsset("{\"heroes\":[{\"name\":\"甲\"},{\"name\":\"乙\"}],\"towns\":[{\"name\":\"丙\"}]}");
+        World.Frames(1, 0.1f);
+        Assert.Equal(new[] { "甲", "乙", "丙" }, logged);
     }
 }

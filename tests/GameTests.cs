@@ -67,6 +67,7 @@ public class GameTests
         World.Start();
         Assert.Equal("version: " + Application.version, World.Get<UILabel>(Start + "/verLabel").text);
         Assert.False(World.Find(Start + "/continuGameBtn").activeSelf);
+        Assert.Same(World.Get<Camera>("Scene/Camera"), CurrMainCamera.mainCamera);
         World.Do("call " + Start + " Click_StartGame", "call " + Main + "/SettingPanel Click_Save");
         Restart();
         Assert.True(World.Find(Start + "/continuGameBtn").activeSelf);
@@ -190,7 +191,7 @@ public class GameTests
             Clock.TimeRun();
         }
         Assert.DoesNotContain(info, Clock.scrollEventControler.eventinfos);
-        Assert.DoesNotContain(card, MainPanel.Instance.scrollEventPanel.objs);
+        Assert.DoesNotContain(MainPanel.Instance.scrollEventPanel.objs, o => o.info == info);
     }
 
     [Fact]
@@ -320,6 +321,13 @@ public class GameTests
         Assert.Same(Hero(0), Hero(0).eventEntity.owner);
         Assert.Equal(3, World.Find(Grid).GetComponentsInChildren<NPCUIobj>(false).Length);
         Assert.Equal("训练", Assert.Single(MainPanel.Instance.scrollEventPanel.objs).eventNameLabel.text);
+        bool quit = false;
+        Application.quitting += () => quit = true;
+        World.Do("call " + Main + " Click_ChangeName");
+        World.Frames(3);
+        World.Do(setting + "Click_QuitAndSaveGame");
+        Assert.True(quit);
+        Assert.Contains("\"gameTime\":" + (day + 3), File.ReadAllText(Path.Combine(Application.persistentDataPath, "setting.txt")));
     }
 
     [Fact]

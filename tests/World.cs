@@ -40,6 +40,7 @@ public static class World
             }
         }
         typeof(Application).GetField("logMessageReceived", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        typeof(Application).GetField("quitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         Application.persistentDataPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"))).FullName;
     }
 
