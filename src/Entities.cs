@@ -159,9 +159,20 @@ public class EventEntity
         switch (state)
         {
             case EventState.Event:
-                eventLevel = Math.Max(1, (owner != null ? owner.level : GameControler.Instance.playerGourp.groupLevel * 10) + UnityEngine.Random.Range(-5, 6));
+                eventLevel = Mathf.Max(1, (owner != null ? owner.level : GameControler.Instance.playerGourp.groupLevel * 10) + UnityEngine.Random.Range(-5, 6));
                 float rare = UnityEngine.Random.value;
-                eventRare = rare < 0.7f ? 0 : rare < 0.95f ? 1 : 2;
+                if (rare < 0.7f)
+                {
+                    eventRare = 0;
+                }
+                else if (rare < 0.95f)
+                {
+                    eventRare = 1;
+                }
+                else
+                {
+                    eventRare = 2;
+                }
                 denger = UnityEngine.Random.Range(0, eventLevel / 10 + 2);
                 maxTime = 30;
                 eventName = eventNames[UnityEngine.Random.Range(0, eventNames.Length)];
@@ -199,13 +210,26 @@ public class EventEntity
         }
         if (time < maxTime)
         {
-            if (++time == maxTime)
+            time++;
+            if (time == maxTime)
             {
                 End();
             }
             return;
         }
-        EventState next = owner.hp <= 0 ? EventState.Out : state == EventState.Nomal || state == EventState.Idle ? EventState.Event : EventState.Nomal;
+        EventState next;
+        if (owner.hp <= 0)
+        {
+            next = EventState.Out;
+        }
+        else if (state == EventState.Nomal || state == EventState.Idle)
+        {
+            next = EventState.Event;
+        }
+        else
+        {
+            next = EventState.Nomal;
+        }
         owner.eventEntity = new EventEntity(owner, next, 0);
     }
 
@@ -234,7 +258,7 @@ public class EventEntity
             // The sum the flying coins add to the fame labels.
             for (int i = config.effectPrestige; i >= 0; i--)
             {
-                group.fames[i] += (ulong)(config.rareGetPrestige[eventRare] * Math.Max(1, (config.effectPrestige - i) * 20));
+                group.fames[i] += (ulong)(config.rareGetPrestige[eventRare] * Mathf.Max(1, (config.effectPrestige - i) * 20));
             }
         }
         else

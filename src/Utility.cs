@@ -60,7 +60,7 @@ namespace Utility
         class Runner : MonoBehaviour
         {
         }
-        internal MonoBehaviour runner;
+        public MonoBehaviour runner;
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (runner == null)
@@ -74,10 +74,10 @@ namespace Utility
     public class Timer
     {
         public enum TimerType { GameTimeUpdate }
-        internal float time;
-        internal float currTime;
-        internal uint count;
-        internal Action action;
+        public float time;
+        public float currTime;
+        public uint count;
+        public Action action;
     }
 
     /// <summary>
@@ -118,12 +118,18 @@ namespace Utility
                 // Over a copy, so callbacks may add or remove timers.
                 foreach (Timer timer in timers.ToArray())
                 {
-                    if (!timers.Contains(timer) || (timer.currTime += Time.deltaTime) < timer.time)
+                    if (!timers.Contains(timer))
+                    {
+                        continue;
+                    }
+                    timer.currTime += Time.deltaTime;
+                    if (timer.currTime < timer.time)
                     {
                         continue;
                     }
                     timer.currTime -= timer.time;
-                    if (--timer.count == 0)
+                    timer.count--;
+                    if (timer.count == 0)
                     {
                         timers.Remove(timer);
                     }

@@ -82,6 +82,7 @@ public static class Mathf
     public static int Clamp(int v, int min, int max) => Math.Max(min, Math.Min(max, v));
     public static float Clamp(float v, float min, float max) => Math.Max(min, Math.Min(max, v));
     public static float Clamp01(float v) => Clamp(v, 0f, 1f);
+    public static int Max(int a, int b) => Math.Max(a, b);
 }
 
 public static class Random
