@@ -22,11 +22,10 @@ public sealed class GameObject : Object
 
     public GameObject gameObject => this;
     public bool activeSelf => active;
-    public bool activeInHierarchy => active && !destroyed && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
+    internal bool activeInHierarchy => active && !destroyed && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
     public bool CompareTag(string t) => tag == t;
     public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
     public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
-    public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
     public T[] GetComponents<T>() => components.OfType<T>().ToArray();
 
     public void SetActive(bool value)
@@ -150,7 +149,6 @@ public class Component : Object
         set => gameObject.name = value;
     }
 
-    public bool CompareTag(string t) => gameObject.tag == t;
     public T GetComponent<T>() => gameObject.GetComponent<T>();
     public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
 

@@ -15,8 +15,6 @@ public struct Vector2
         this.y = y;
     }
 
-    public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y);
-    public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
 }
 
 [Serializable]
@@ -33,17 +31,15 @@ public struct Vector3
         this.z = z;
     }
 
-    public static Vector3 zero => new Vector3(0, 0);
     public static Vector3 one => new Vector3(1, 1, 1);
     public static Vector3 right => new Vector3(1, 0);
     public static Vector3 left => new Vector3(-1, 0);
     public static Vector3 up => new Vector3(0, 1);
-    public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
-    public Vector3 normalized => magnitude > 1e-5f ? this / magnitude : zero;
+    float magnitude => MathF.Sqrt(x * x + y * y + z * z);
+    public Vector3 normalized => magnitude > 1e-5f ? this / magnitude : new Vector3(0, 0);
     public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);
     public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
     public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-    public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
     public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
     public static Vector3 operator *(float d, Vector3 a) => a * d;
     public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
@@ -66,22 +62,19 @@ public struct Color
     }
 
     public static Color white => new Color(1, 1, 1);
-    public static Color black => new Color(0, 0, 0);
     public static Color red => new Color(1, 0, 0);
     public static Color green => new Color(0, 1, 0);
     public static Color blue => new Color(0, 0, 1);
     public static Color yellow => new Color(1, 0.92156863f, 0.015686275f);
     public static Color magenta => new Color(1, 0, 1);
-    public static Color clear => new Color(0, 0, 0, 0);
 }
 
 public static class Mathf
 {
-    public static int Abs(int v) => Math.Abs(v);
     public static float Abs(float v) => Math.Abs(v);
     public static int Clamp(int v, int min, int max) => Math.Max(min, Math.Min(max, v));
     public static float Clamp(float v, float min, float max) => Math.Max(min, Math.Min(max, v));
-    public static float Clamp01(float v) => Clamp(v, 0f, 1f);
+    internal static float Clamp01(float v) => Clamp(v, 0f, 1f);
     public static int Max(int a, int b) => Math.Max(a, b);
 }
 
@@ -90,7 +83,6 @@ public static class Random
     static System.Random rng = new System.Random();
 
     public static float value => (float)rng.NextDouble();
-    public static void InitState(int seed) => rng = new System.Random(seed);
     public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
     public static float Range(float min, float max) => min + (max - min) * value;
 }

@@ -22,7 +22,7 @@ public static class Debug
     public static void Log(object message) => Write(message, LogType.Log);
     public static void LogWarning(object message) => Write(message, LogType.Warning);
     public static void LogError(object message) => Write(message, LogType.Error);
-    public static void LogException(Exception exception) => Write(exception, LogType.Exception);
+    internal static void LogException(Exception exception) => Write(exception, LogType.Exception);
 
     // To stderr, then to Application.logMessageReceived (a handler's own failure is only printed).
     static void Write(object message, LogType type)

@@ -10,7 +10,7 @@ public class Behaviour : Component
 {
     internal bool enabledValue = true;
 
-    public bool isActiveAndEnabled => enabledValue && !destroyed && gameObject.activeInHierarchy;
+    internal bool isActiveAndEnabled => enabledValue && !destroyed && gameObject.activeInHierarchy;
     internal override bool isEnabled => enabledValue;
 
     public bool enabled
@@ -62,7 +62,7 @@ public class MonoBehaviour : Behaviour
         }
     }
 
-    public void StopAllCoroutines()
+    internal void StopAllCoroutines()
     {
         foreach (Coroutine c in running.Where(x => x.owner == this).ToArray())
         {
@@ -171,6 +171,5 @@ public static class Time
     internal static double timeValue;
 
     public static float deltaTime { get; internal set; }
-    public static int frameCount { get; internal set; }
-    public static float time => (float)timeValue;
+    internal static int frameCount { get; set; }
 }

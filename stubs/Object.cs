@@ -22,10 +22,8 @@ public class Object
     }
 
     public static bool operator !=(Object a, Object b) => !(a == b);
-    public static implicit operator bool(Object o) => o is not null && !o.destroyed;
     public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
     public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
-    public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
 
     // Copies the whole object tree; references into it point at the copies. Awake runs on them if active.
     public static T Instantiate<T>(T original, Transform parent) where T : Object

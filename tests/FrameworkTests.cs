@@ -219,7 +219,7 @@ public class FrameworkTests
         {
             Transform vertex = new GameObject("v").transform;
             vertex.SetParent(drawer.transform);
-            vertex.localPosition = p;
+            vertex.localPosition = p.ToVec3();
             return vertex;
         }).ToArray();
         drawer.Draw();
@@ -229,7 +229,7 @@ public class FrameworkTests
         {
             Vector3 a = mesh.vertices[mesh.triangles[i]], b = mesh.vertices[mesh.triangles[i + 1]], c = mesh.vertices[mesh.triangles[i + 2]];
             area += Mathf.Abs((b.x - a.x) * (c.y - a.y) - (c.x - a.x) * (b.y - a.y)) / 2;
-            Assert.True(MathTool.IsPointInPolygon((a + b + c) / 3, shape.ToList()));
+            Assert.True(MathTool.IsPointInPolygon(((a + b + c) / 3).ToVec2(), shape.ToList()));
         }
         Assert.Equal(12, area, 3);
         Assert.False(MathTool.IsPointInPolygon(new Vector2(1, 3), shape.ToList()));
