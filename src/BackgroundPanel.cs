@@ -60,15 +60,16 @@ public class BackgroundPanel : MonoBehaviour {
             if (panelDecorator.Count > 0)
             {
                 currPanelDecort = panelDecorator[panelDecorator.Count - 1];
-                // Backdrop ends at the restored window's depth minus 2, e.g. depth 10 gives 8.
-                SetDepth(currPanelDecort.depth - 1);
+                // Backdrop goes just under the restored window, e.g. depth 10 gives 9.
+                SetDepth(currPanelDecort.depth);
 
                 panelDecorator.Remove(currPanelDecort);
             }
             else
                 if (panelDecorator.Count <= 0)
                 {
-                    // Stack empty: hide the backdrop.
+                    // Stack empty: no current window, hide the backdrop.
+                    currPanelDecort = null;
                     gameObject.SetActive(false);
                 }
            

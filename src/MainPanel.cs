@@ -322,8 +322,9 @@ public class MainPanel : UIPanelDecorator
                 break;
             yield return 0;
         }
-        // The added TweenAlpha is destroyed before the card goes back to the pool, so a reused
-        // card does not get a second one.
+        // The card is set back to full alpha and the added TweenAlpha destroyed before the card
+        // goes back to the pool, so a reused card shows and does not get a second one.
+        alhpa.ResetToBeginning();
         GameObject.Destroy(alhpa);
         bufobjs.Add(o);
         o.transform.parent = this.transform;

@@ -198,8 +198,11 @@ public class FrameworkTests
         backdrop.ClickObjcet();
         Assert.False(upper.gameObject.activeSelf);
         Assert.True(lower.gameObject.activeSelf && backdrop.gameObject.activeSelf);
-        Assert.Equal(8, backdrop.uipanel.depth);
+        Assert.Equal(9, backdrop.uipanel.depth);
         lower.SetActive(false);
+        Assert.False(backdrop.gameObject.activeSelf);
+        upper.SetActive(true);
+        upper.SetActive(false);
         Assert.False(backdrop.gameObject.activeSelf);
     }
 

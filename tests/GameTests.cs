@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using Utility;
 using Xunit;
 
 /// <summary>The game's flows, through the start's scene, each from a fresh scene and data folder.</summary>
@@ -240,6 +241,10 @@ public class GameTests
         Assert.Null(leaving.GetComponent<TweenAlpha>());
         Assert.Equal(new Vector3(0, 0, 0), Card(third).transform.localPosition);
         Assert.Equal(new Vector3(200, 0, 0), Card(second).transform.localPosition);
+        NpcEntity recruit = new NpcEntity(Group, 5, 1);
+        EventManager.Instance.DispatchEvent(EventID.AddHero, recruit);
+        Assert.Same(leaving, Card(recruit));
+        Assert.Equal(1f, leaving.GetComponent<UIWidget>().alpha);
     }
 
     [Fact]
