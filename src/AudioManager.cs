@@ -52,7 +52,7 @@ public class AudionPlayElement
                     return;
                 }
             }
-            clipName = config.audionClip.name;
+            clipName = config.audionName;
             // isPlay is set before any delay, so the element is not handed out again while it
             // waits.
             isPlay = true;
@@ -196,6 +196,11 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager>
     /// </summary>
     public void CloseAllAudio()
     {
+        for (int i = 0; i < aps.Count; i++)
+        {
+            aps[i].StopClip();
+            aps[i].DeleAudio();
+        }
         aps.Clear();
     }
     [SerializeField]

@@ -44,6 +44,7 @@ public class MainPanel : UIPanelDecorator
     List<NPCUIobj> bufobjs = new List<NPCUIobj>();
     private bool repoint;
     private Coroutine moveNpcCoroutine;
+    private Coroutine levelSliderCoroutine;
     public GameObject changeNamePanel;
     public UIInput input;
     private void Update()
@@ -163,6 +164,7 @@ public class MainPanel : UIPanelDecorator
                     () => fameReduceLabels[bufint].text = "", Timer.TimerType.GameTimeUpdate);
             }
         }
+        RefreshFameLabel();
     }
     void RefreshFameLabel()
     {
@@ -196,7 +198,9 @@ public class MainPanel : UIPanelDecorator
         {
             levelSliderValue = sliderValue;
             levelSliderLabel.text = config.levelup > 0 ? groupEntity.fames[config.effectPrestige] + "/" + config.levelup : "MAX";
-            StartCoroutine(LevelSliderMove());
+            if (levelSliderCoroutine != null)
+                StopCoroutine(levelSliderCoroutine);
+            levelSliderCoroutine = StartCoroutine(LevelSliderMove());
         }
 
         for (int i = 0; i < objs.Count; i++)

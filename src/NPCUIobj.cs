@@ -256,7 +256,8 @@ public class NPCUIobj : MonoBehaviour
             }
         }
 
-        slider.value = Mathf.Clamp((float)_eventEntity.time / (float)_eventEntity.maxTime, 0, 1);
+        if (_eventEntity.state != EventState.Out)
+            slider.value = Mathf.Clamp((float)_eventEntity.time / (float)_eventEntity.maxTime, 0, 1);
 
 
         // Runs on every refresh while time equals maxTime, not only once, so the reward animation

@@ -15,8 +15,8 @@ public class PolygonDrawer : MonoBehaviour
     }
 
     /// <summary>
-    /// Rebuilds every frame so moved vertex transforms show at once; a new Mesh is created on every
-    /// call.
+    /// Rebuilds every frame so moved vertex transforms show at once; a new Mesh replaces the last
+    /// one on every call.
     /// </summary>
     void Update()
     {
@@ -55,6 +55,11 @@ public class PolygonDrawer : MonoBehaviour
             mFilter = gameObject.GetOrAddComponent<MeshFilter>();
         }
 
+        // The previous mesh is destroyed, so the rebuild each frame frees it.
+        if (mFilter.mesh != null)
+        {
+            Destroy(mFilter.mesh);
+        }
         mFilter.mesh = msh;
     }
 }

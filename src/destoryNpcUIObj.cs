@@ -17,7 +17,7 @@ public class DestoryNpcUIObj : UIDragDropItem
     protected override void OnDragDropRelease(GameObject surface)
     {
         base.OnDragDropRelease(surface);
-        NPCUIobj npcObj = surface.GetComponent<NPCUIobj>();
+        NPCUIobj npcObj = surface != null ? surface.GetComponent<NPCUIobj>() : null;
         // Always snaps back to where the drag began, whether or not a hero was hit.
         transform.parent = oldp;
         transform.localPosition = oldVec3;

@@ -58,6 +58,10 @@ public class Object
         {
             c.DestroyComponent();
         }
+        else if (!(obj is Component))
+        {
+            obj.destroyed = true;
+        }
     }
 
     public static T FindObjectOfType<T>() where T : Object

@@ -104,9 +104,9 @@ public class FrameworkTests
         AudionSettingConfig config = ScriptableObject.CreateInstance<AudionSettingConfig>();
         List<AudionSettingConfig.AudionConfig> configs = new List<AudionSettingConfig.AudionConfig>
         {
-            new AudionSettingConfig.AudionConfig { audionName = "hit", audionClip = AudioClip.Create("hit", 22050, 1, 44100, false) },
-            new AudionSettingConfig.AudionConfig { audionName = "late", delayTime = 0.25f, audionClip = AudioClip.Create("late", 44100, 1, 44100, false) },
-            new AudionSettingConfig.AudionConfig { audionName = "bgm", isLoop = true, audionClip = AudioClip.Create("bgm", 22050, 1, 44100, false) }
+            new AudionSettingConfig.AudionConfig { audionName = "hit", audionClip = AudioClip.Create("sfx_hit", 22050, 1, 44100, false) },
+            new AudionSettingConfig.AudionConfig { audionName = "late", delayTime = 0.25f, audionClip = AudioClip.Create("sfx_late", 44100, 1, 44100, false) },
+            new AudionSettingConfig.AudionConfig { audionName = "bgm", isLoop = true, audionClip = AudioClip.Create("music_main", 22050, 1, 44100, false) }
         };
         typeof(AudionSettingConfig).GetField("configs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(config, configs);
         AudioManager.Instance.AddAudionSettingConfig(config);
@@ -140,6 +140,10 @@ public class FrameworkTests
         Assert.True(bgm.isPlay && bgm.source.isPlaying);
         audio.StopBgm();
         Assert.False(bgm.isPlay || bgm.source.isPlaying);
+        AudioSource music = audio.PlayBGM("bgm").source;
+        audio.CloseAllAudio();
+        Assert.False(music.isPlaying);
+        Assert.True(music == null);
     }
 
     [Fact]
@@ -226,6 +230,9 @@ public class FrameworkTests
             return vertex;
         }).ToArray();
         drawer.Draw();
+        Mesh first = drawer.GetComponent<MeshFilter>().mesh;
+        drawer.Draw();
+        Assert.True(first == null);
         Mesh mesh = drawer.GetComponent<MeshFilter>().mesh;
         float area = 0;
         for (int i = 0; i < mesh.triangles.Length; i += 3)

@@ -231,6 +231,12 @@ public class GameTests
         second.level = 11;
         third.level = 12;
         NPCUIobj leaving = Card(first);
+        GameObject dismiss = World.Find(Main + "/DestoryNpcUIObj");
+        Vector3 home = dismiss.transform.localPosition;
+        dismiss.SendMessage("OnDragStart");
+        dismiss.transform.localPosition = new Vector3(300, 300, 0);
+        dismiss.SendMessage("OnDragEnd");
+        Assert.Equal(home, dismiss.transform.localPosition);
         World.Do("drag " + Main + "/DestoryNpcUIObj " + Grid + "/NPCUIobj(Clone)");
         Assert.False(Group.npcMap.ContainsKey(first.guid));
         World.Frames(30);
@@ -293,6 +299,7 @@ public class GameTests
         Assert.Equal(new ulong[] { 90, 45, 9, 0 }, Group.fames);
         Assert.Equal(new[] { "-10", "-5", "", "" }, MainPanel.Instance.fameReduceLabels.Select(l => l.text ?? ""));
         Assert.Equal(new ulong[] { 90, 45, 9, 0 }, MainPanel.Instance.buffames);
+        Assert.Equal("平民：90", MainPanel.Instance.fameLabels[0].text);
     }
 
     [Fact]
