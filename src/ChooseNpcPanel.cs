@@ -17,7 +17,7 @@ public class ChooseNpcPanel : MonoBehaviour
         heros = new List<NpcEntity>();
         for (int i = 0; i < objs.Count; i++)
         {
-            heros.Add(new NpcEntity(GameControler.Instance.playerGourp, UnityEngine.Random.Range(1, GameControler.Instance.playerGourp.groupLevel * 10 + 21), 1));
+            heros.Add(new NpcEntity(GameControler.Instance.playerGroup, UnityEngine.Random.Range(1, GameControler.Instance.playerGroup.groupLevel * 10 + 21), 1));
             objs[i].InitObj(heros[i]);
         }
         time = 0;
@@ -27,7 +27,7 @@ public class ChooseNpcPanel : MonoBehaviour
     public void ClickObj( NpcEntity hero)
     {
         // Dictionary.Add throws if this guid is already in the group.
-        GameControler.Instance.playerGourp.npcMap.Add(hero.guid, hero);
+        GameControler.Instance.playerGroup.npcMap.Add(hero.guid, hero);
         ClosePanel();
         EventManager.Instance.DispatchEvent(EventID.AddHero, hero);
     }

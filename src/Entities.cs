@@ -159,7 +159,7 @@ public class EventEntity
         switch (state)
         {
             case EventState.Event:
-                eventLevel = Mathf.Max(1, (owner != null ? owner.level : GameControler.Instance.playerGourp.groupLevel * 10) + UnityEngine.Random.Range(-5, 6));
+                eventLevel = Mathf.Max(1, (owner != null ? owner.level : GameControler.Instance.playerGroup.groupLevel * 10) + UnityEngine.Random.Range(-5, 6));
                 float rare = UnityEngine.Random.value;
                 if (rare < 0.7f)
                 {
@@ -247,7 +247,7 @@ public class EventEntity
         // The same chance the card shows.
         int chance = Mathf.Clamp(100 - (int)((eventLevel - owner.level + 5) / (state == EventState.Event ? 15f : 60f) * 100), 0, 100);
         isPass = UnityEngine.Random.Range(0, 100) < chance;
-        PowerGroupEntity group = GameControler.Instance.playerGourp;
+        PowerGroupEntity group = GameControler.Instance.playerGroup;
         if (!isPass)
         {
             owner.hp -= denger;

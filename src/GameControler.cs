@@ -16,7 +16,7 @@ public class GameControler : MonoBehaviour
     public  AudioSource audio;
     [HideInInspector]
     public ulong NPC_NEXTGUID=0;
-    public PowerGroupEntity playerGourp;
+    public PowerGroupEntity playerGroup;
     public bool isAuto = false;
     public int speedX;
     public bool isStop = false;//暂停app
@@ -40,11 +40,11 @@ public class GameControler : MonoBehaviour
         Singleton<AccountFileInfo>.Instance.settingInfo.datainfo = new SaveDataInfo();
         Singleton<AccountFileInfo>.Instance.settingInfo.datainfo.nextGuid = NPC_NEXTGUID;
         Singleton<AccountFileInfo>.Instance.settingInfo.datainfo.gameTime = gameTime;
-        Singleton<AccountFileInfo>.Instance.settingInfo.datainfo.playerGroupData = playerGourp;
+        Singleton<AccountFileInfo>.Instance.settingInfo.datainfo.playerGroupData = playerGroup;
         Singleton<AccountFileInfo>.Instance.settingInfo.datainfo.ScrollEventControler = scrollEventControler;
         // The group and event lists prepare their own fields first so the JSON write below sees
         // current data.
-        playerGourp.Save();
+        playerGroup.Save();
         scrollEventControler.Save();
         Singleton<AccountFileInfo>.Instance.Save();
     }
@@ -59,25 +59,25 @@ public class GameControler : MonoBehaviour
         {
             gameTime = 360;
             speedX = 8;
-            playerGourp = new PowerGroupEntity();
+            playerGroup = new PowerGroupEntity();
             scrollEventControler.Reset();
-            NpcEntity testNpc = new NpcEntity(playerGourp, 39, 10);
-            NpcEntity testNpc1 = new NpcEntity(playerGourp, 29, 10);
-            NpcEntity testNpc2 = new NpcEntity(playerGourp, 29, 10);
-            playerGourp.npcMap.Add(testNpc.guid, testNpc);
-            playerGourp.npcMap.Add(testNpc1.guid, testNpc1);
-            playerGourp.npcMap.Add(testNpc2.guid, testNpc2);
+            NpcEntity testNpc = new NpcEntity(playerGroup, 39, 10);
+            NpcEntity testNpc1 = new NpcEntity(playerGroup, 29, 10);
+            NpcEntity testNpc2 = new NpcEntity(playerGroup, 29, 10);
+            playerGroup.npcMap.Add(testNpc.guid, testNpc);
+            playerGroup.npcMap.Add(testNpc1.guid, testNpc1);
+            playerGroup.npcMap.Add(testNpc2.guid, testNpc2);
             testNpc.eventEntity = new EventEntity(testNpc, EventState.Event, 0);
             testNpc1.eventEntity = new EventEntity(testNpc1, EventState.Event, 0);
             testNpc2.eventEntity = new EventEntity(testNpc2, EventState.Event, 0);
         }
         else
         {
-            playerGourp = dataInfo.datainfo.playerGroupData;
+            playerGroup = dataInfo.datainfo.playerGroupData;
             NPC_NEXTGUID = dataInfo.datainfo.nextGuid;
             gameTime = dataInfo.datainfo.gameTime;
             scrollEventControler = dataInfo.datainfo.ScrollEventControler;
-            playerGourp.Load();
+            playerGroup.Load();
             scrollEventControler.Load();
         }
         MainPanel.Instance.InitPanel();
@@ -121,13 +121,13 @@ public class GameControler : MonoBehaviour
         if (isStop)
             return;
         gameTime++;
-        playerGourp.TimeRun();
+        playerGroup.TimeRun();
         // 360 days make a year; the yearly step runs between the day's TimeRun and TimeRunEnd.
         if (gameTime % 360 == 0)
         {
-            playerGourp.YearExcute();
+            playerGroup.YearExcute();
         }
-        playerGourp.TimeRunEnd();
+        playerGroup.TimeRunEnd();
         scrollEventControler.TimeRun();
         // Actions queued during this tick run once, then the list is emptied.
         for (int i = 0; i < endActioning.Count; i++)

@@ -106,7 +106,7 @@ public class MainPanel : UIPanelDecorator
     {
         EventManager.Instance.AddEventListener(EventID.AddHero, AddHero);
         EventManager.Instance.AddEventListener(EventID.DestoryHero, DestoryHero);
-        PowerGroupEntity groupEntity = GameControler.Instance.playerGourp;
+        PowerGroupEntity groupEntity = GameControler.Instance.playerGroup;
         nameLabel.text = groupEntity.groupName + "(" + groupEntity.npcMap.Count + "/" + ConfigDataManager.Instance.GetConfigData<LevelAttributeConfig>(groupEntity.groupLevel).heroCount + ")";
 
         LevelAttributeConfig config = ConfigDataManager.Instance.GetConfigData<LevelAttributeConfig>(groupEntity.groupLevel);
@@ -185,7 +185,7 @@ public class MainPanel : UIPanelDecorator
 
     public void TimeRun()
     {
-        PowerGroupEntity groupEntity = GameControler.Instance.playerGourp;
+        PowerGroupEntity groupEntity = GameControler.Instance.playerGroup;
 
         nameLabel.text = groupEntity.groupName + "(" + groupEntity.npcMap.Count + "/" + ConfigDataManager.Instance.GetConfigData<LevelAttributeConfig>(groupEntity.groupLevel).heroCount + ")";
         timeLabel.text = GlobleHelper.ToTimeString(GameControler.Instance.gameTime);
@@ -244,7 +244,7 @@ public class MainPanel : UIPanelDecorator
     }
     public void InitNpcs()
     {
-        InitNpcs(GameControler.Instance.playerGourp.npcMap.Values.ToList());
+        InitNpcs(GameControler.Instance.playerGroup.npcMap.Values.ToList());
     }
     /// <summary>
     /// Parks every current card far off-screen under the panel and then reuses them in order before
@@ -392,7 +392,7 @@ public class MainPanel : UIPanelDecorator
     }
     public void Click_ChangeName()
     {
-        GameControler.Instance.playerGourp.groupName = input.value;
+        GameControler.Instance.playerGroup.groupName = input.value;
         this.changeNamePanel.SetActive(false);
         this.TimeRun();
         GameControler.Instance.isStop = false;

@@ -136,13 +136,13 @@ public class ScrollEventControler
         // At groupLevel 1 that is 1..30 or 1..60.
         if (UnityEngine.Random.value < 0.9)
         {
-            talent = UnityEngine.Random.Range(1, GameControler.Instance.playerGourp.groupLevel * 10 + 21);
+            talent = UnityEngine.Random.Range(1, GameControler.Instance.playerGroup.groupLevel * 10 + 21);
         }
         else
         {
-            talent = UnityEngine.Random.Range(1, GameControler.Instance.playerGourp.groupLevel * 10 + 51);
+            talent = UnityEngine.Random.Range(1, GameControler.Instance.playerGroup.groupLevel * 10 + 51);
         }
-        NpcEntity hero = new NpcEntity(GameControler.Instance.playerGourp, talent, 1);
+        NpcEntity hero = new NpcEntity(GameControler.Instance.playerGroup, talent, 1);
         EventEntity entity = new EventEntity(null, EventState.Recruit, 0, hero);
         return entity;
     }

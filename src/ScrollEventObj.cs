@@ -130,7 +130,7 @@ public class ScrollEventObj : UIDragDropItem
         {
             npcObj = surface.transform.parent.GetComponent<NPCUIobj>();
         }
-        PowerGroupEntity group = GameControler.Instance.playerGourp;
+        PowerGroupEntity group = GameControler.Instance.playerGroup;
         // 放到自己的英雄身上时分配任务
         if (npcObj != null && group.npcMap.ContainsKey(npcObj.owner.guid))
         {

@@ -57,7 +57,7 @@ public class SettingPanel : MonoBehaviour
     {
         // Rank gates: x2 needs groupLevel above 1, x4 above 3, and x8 above 5. Click_TimeSpeed4
         // sets x8.
-        if (GameControler.Instance.playerGourp.groupLevel > 1)
+        if (GameControler.Instance.playerGroup.groupLevel > 1)
         {
             GameControler.Instance.speedX = 2;
             RefreshTimeSpeedSprite();
@@ -70,7 +70,7 @@ public class SettingPanel : MonoBehaviour
     }
     public void Click_TimeSpeed2()
     {
-        if (GameControler.Instance.playerGourp.groupLevel > 3)
+        if (GameControler.Instance.playerGroup.groupLevel > 3)
         {
             GameControler.Instance.speedX = 4;
             RefreshTimeSpeedSprite();
@@ -82,7 +82,7 @@ public class SettingPanel : MonoBehaviour
     }
     public void Click_TimeSpeed4()
     {
-        if (GameControler.Instance.playerGourp.groupLevel > 5)
+        if (GameControler.Instance.playerGroup.groupLevel > 5)
         {
             GameControler.Instance.speedX = 8;
             RefreshTimeSpeedSprite();

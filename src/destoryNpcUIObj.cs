@@ -21,12 +21,12 @@ public class DestoryNpcUIObj : UIDragDropItem
         // Always snaps back to where the drag began, whether or not a hero was hit.
         transform.parent = oldp;
         transform.localPosition = oldVec3;
-        PowerGroupEntity groupEntity = GameControler.Instance.playerGourp;
+        PowerGroupEntity groupEntity = GameControler.Instance.playerGroup;
         // The ContainsKey check means the remove and DestoryHero event happen only for heroes
         // still in the group.
         if (npcObj != null && groupEntity.npcMap.ContainsKey(npcObj.owner.guid))
         {
-            GameControler.Instance.playerGourp.npcMap.Remove(npcObj.owner.guid);
+            GameControler.Instance.playerGroup.npcMap.Remove(npcObj.owner.guid);
             EventManager.Instance.DispatchEvent(EventID.DestoryHero, npcObj.owner.guid);
 
         }

@@ -13,7 +13,7 @@ public class GameTests
     const string Grid = Main + "/Grid";
 
     static GameControler Clock { get { return GameControler.Instance; } }
-    static PowerGroupEntity Group { get { return GameControler.Instance.playerGourp; } }
+    static PowerGroupEntity Group { get { return GameControler.Instance.playerGroup; } }
 
     static void NewGame(string name = "铁血")
     {
