@@ -18,8 +18,8 @@ public class AndDebug :SingletonMonoBehaviour<AndDebug>
     /// <summary>
     ///  打印log
     /// </summary>
-    /// <param name="adstr"></param>
-    public static void Log(string adstr)
+    /// <param name="message"></param>
+    public static void Log(string message)
     {
         // Keeps at most 10 lines by dropping the oldest first. The whole label is rebuilt on every
         // call.
@@ -27,7 +27,7 @@ public class AndDebug :SingletonMonoBehaviour<AndDebug>
         {
             Instance.str.RemoveAt(0);
         }
-        Instance.str.Add(adstr);
+        Instance.str.Add(message);
         Instance.label.text = "";
         for (int i = 0; i < Instance.str.Count; i++)
         {

@@ -8,13 +8,13 @@ using Utility;
 
     public CoroutineNodo node;
     /// <summary>
-    /// Context-menu entry: replaces node with a fresh one holding TestTor.
+    /// Context-menu entry: replaces node with a fresh one holding TestCoroutine.
     /// </summary>
     [ContextMenu("sasda")]
-    public void TT()
+    public void CreateTestNode()
     {
         node = new CoroutineNodo();
-        node.iem.Add(TestTor());
+        node.enumerators.Add(TestCoroutine());
         
     }
     void Update()
@@ -26,7 +26,7 @@ using Utility;
         node.Update();
     }
 
-    System.Collections.IEnumerator TestTor()
+    System.Collections.IEnumerator TestCoroutine()
     {
         Debug.Log("开始");
         for (int i = 0; i < 10; i++)
@@ -56,23 +56,23 @@ public class CoroutineNodo
         public System.Collections.IEnumerator method;
     }
 
-    public List<System.Collections.IEnumerator> iem = new List<System.Collections.IEnumerator>();
+    public List<System.Collections.IEnumerator> enumerators = new List<System.Collections.IEnumerator>();
 
 
     public void Update()
     {
-        for (int i = 0; i < iem.Count; i++)
+        for (int i = 0; i < enumerators.Count; i++)
         {
-            if (!iem[i].MoveNext())
+            if (!enumerators[i].MoveNext())
             {
-                iem.RemoveAt(i);
+                enumerators.RemoveAt(i);
                 // Step back so the element shifted into slot i is not skipped.
                 i--;
             }
             else
             {
 
-                Debug.Log(iem[i].Current);
+                Debug.Log(enumerators[i].Current);
             }
         }
     }

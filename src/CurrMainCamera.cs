@@ -7,12 +7,12 @@ public class CurrMainCamera : SingletonMonoBehaviour<CurrMainCamera>
 	public static Camera mainCamera;
 	
 	//当前摄像机
-	private Camera myCame;
+	private Camera myCamera;
 
 
-	public Camera came
+	public Camera currCamera
 	{
-		get { return myCame; }
+		get { return myCamera; }
 	}
 
 	
@@ -21,7 +21,7 @@ public class CurrMainCamera : SingletonMonoBehaviour<CurrMainCamera>
 	/// </summary>
 	public void OnEnable()
 	{
-		myCame = GetComponent<Camera>();
-		mainCamera = myCame;
+		myCamera = GetComponent<Camera>();
+		mainCamera = myCamera;
 	}
 }

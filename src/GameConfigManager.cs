@@ -95,20 +95,20 @@ public class GameConfigManager : Singleton<GameConfigManager>
             // its key is empty and matches nothing.
             configs[i] = configs[i].Replace("\r", "");
             // Splits on every '=': "a=b=c" keeps b as the value of a.
-            string[] configSigle = configs[i].Split('=');
+            string[] keyValue = configs[i].Split('=');
 
-            if (configSigle[0].Equals("isOnline"))
+            if (keyValue[0].Equals("isOnline"))
             {
                 // bool.Parse accepts only true or false, in any case, and throws otherwise.
-                m_isOnline = bool.Parse(configSigle[1]);
+                m_isOnline = bool.Parse(keyValue[1]);
             }
-            else if (configSigle[0].Equals("logicServer"))
+            else if (keyValue[0].Equals("logicServer"))
             {
-                m_logicServer = configSigle[1];
+                m_logicServer = keyValue[1];
             }
-            else if (configSigle[0].Equals("assetServer"))
+            else if (keyValue[0].Equals("assetServer"))
             {
-                m_assetServer = configSigle[1];
+                m_assetServer = keyValue[1];
             }
 
         }

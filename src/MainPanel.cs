@@ -58,15 +58,15 @@ public class MainPanel : UIPanelDecorator
     }
     public void UpdateFunction()
     {
-        scrollEventPanel.UpdateFunciton();
+        scrollEventPanel.UpdateFunction();
     }
     /// <summary>
     /// The card is only removed from objs once its fade coroutine starts, so repoint makes the next
     /// TimeRun re-lay the remaining cards.
     /// </summary>
-    void DestoryHero(object[] evnetobjs)
+    void DestoryHero(object[] eventObjs)
     {
-        ulong guid = (ulong)evnetobjs[0];
+        ulong guid = (ulong)eventObjs[0];
         for (int i = 0; i < objs.Count; i++)
         {
             if (objs[i].owner.guid == guid)
@@ -82,9 +82,9 @@ public class MainPanel : UIPanelDecorator
     /// with three cards the third lands at x = 0, y = -1 * cellHeight. This is the same layout
     /// MoveNpcObj uses for index 2.
     /// </summary>
-    void AddHero(object[] evnetobjs)
+    void AddHero(object[] eventObjs)
     {
-        NpcEntity entity = evnetobjs[0] as NpcEntity;
+        NpcEntity entity = eventObjs[0] as NpcEntity;
         NPCUIobj tobj = null;
         if (bufobjs.Count > 0)
         {
@@ -306,13 +306,13 @@ public class MainPanel : UIPanelDecorator
         // toward its own column's side.
         Vector3 bufvec = o.transform.localPosition.x > 100 ? Vector3.right : Vector3.left;
 
-        var alhpa = o.gameObject.AddComponent<TweenAlpha>();
-        alhpa.duration = destoryMoveTime;
-        alhpa.from = 1;
-        alhpa.to = 0;
+        var alpha = o.gameObject.AddComponent<TweenAlpha>();
+        alpha.duration = destoryMoveTime;
+        alpha.from = 1;
+        alpha.to = 0;
         // Removed at once so layout moves and MoveNpcObj leave this card alone while it fades.
         objs.Remove(o);
-        alhpa.PlayForward();
+        alpha.PlayForward();
 
         float time = 0;
         Transform transform = o.transform;
@@ -328,8 +328,8 @@ public class MainPanel : UIPanelDecorator
         }
         // The card is set back to full alpha and the added TweenAlpha destroyed before the card
         // goes back to the pool, so a reused card shows and does not get a second one.
-        alhpa.ResetToBeginning();
-        GameObject.Destroy(alhpa);
+        alpha.ResetToBeginning();
+        GameObject.Destroy(alpha);
         bufobjs.Add(o);
         o.transform.parent = this.transform;
         o.transform.localPosition = Vector3.one * 10000f;

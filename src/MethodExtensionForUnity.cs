@@ -5,10 +5,10 @@ using UObject = UnityEngine.Object;
 public static class MethodExtensionForUnity
 {
         /// <summary>
-        /// Enables the component only when set_enable is true; otherwise a found component keeps
+        /// Enables the component only when setEnable is true; otherwise a found component keeps
         /// its enabled state.
         /// </summary>
-        public static T GetOrAddComponent<T>(this Component child,bool set_enable=false) where T : Component
+        public static T GetOrAddComponent<T>(this Component child,bool setEnable=false) where T : Component
         {
             T result = child.GetComponent<T>();
             if (result == null)
@@ -17,7 +17,7 @@ public static class MethodExtensionForUnity
             }
             Behaviour behaviour = result as Behaviour;
             // Unity's == treats a destroyed object as null.
-            if(set_enable && (UObject)behaviour != (UObject)null)
+            if(setEnable && (UObject)behaviour != (UObject)null)
             {
                 behaviour.enabled = true;
             }
@@ -52,9 +52,9 @@ public static class MethodExtensionForUnity
     {
         f(o);
 
-        int c = o.transform.childCount;
+        int childCount = o.transform.childCount;
 
-        for(int i = 0; i < c; ++i)
+        for(int i = 0; i < childCount; ++i)
         {
             walk(o.transform.GetChild(i).gameObject, f);
         }

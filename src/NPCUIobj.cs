@@ -145,8 +145,8 @@ public class NPCUIobj : MonoBehaviour
                 eventDengerLabel.gameObject.SetActive(_eventEntity.denger > 0);
                 otherEventLabel.text = "";
                 slider.foregroundWidget.color = Color.yellow;
-                LevelAttributeConfig configxx = ConfigDataManager.Instance.GetConfigData<LevelAttributeConfig>(Mathf.Clamp(_eventEntity.eventLevel / 10 + 1, 1, 10));
-                Color startxx = NGUIText.ParseColor24(configxx.color[0], 0), endxx = NGUIText.ParseColor24(configxx.color[1], 0);
+                LevelAttributeConfig eventConfig = ConfigDataManager.Instance.GetConfigData<LevelAttributeConfig>(Mathf.Clamp(_eventEntity.eventLevel / 10 + 1, 1, 10));
+                Color eventStart = NGUIText.ParseColor24(eventConfig.color[0], 0), eventEnd = NGUIText.ParseColor24(eventConfig.color[1], 0);
 
                 eventNameLabel.text = _eventEntity.eventName;
                 switch (_eventEntity.eventRare)
@@ -167,8 +167,8 @@ public class NPCUIobj : MonoBehaviour
 
 
                 eventSprite.spriteName = "icon_rw" + _eventEntity.eventRare;
-                eventSprite.gradientTop = startxx;
-                eventSprite.gradientBottom = endxx;
+                eventSprite.gradientTop = eventStart;
+                eventSprite.gradientBottom = eventEnd;
                 // Chance shown for a task: with event level 20 and hero level 25, 100 - (0 / 15 *
                 // 100) = 100%. Each level of gap moves it by about 6.7 points, and the result is
                 // clamped to 0..100.
@@ -197,12 +197,12 @@ public class NPCUIobj : MonoBehaviour
                 eventDengerLabel.gameObject.SetActive(false);
                 otherEventLabel.text = "";
                 slider.foregroundWidget.color = new Color(0, 0, 0.6f);
-                LevelAttributeConfig configxx = ConfigDataManager.Instance.GetConfigData<LevelAttributeConfig>(Mathf.Clamp(_eventEntity.eventLevel / 10 + 1, 1, 10));
-                Color startxx = NGUIText.ParseColor24(configxx.color[0], 0), endxx = NGUIText.ParseColor24(configxx.color[1], 0);
+                LevelAttributeConfig eventConfig = ConfigDataManager.Instance.GetConfigData<LevelAttributeConfig>(Mathf.Clamp(_eventEntity.eventLevel / 10 + 1, 1, 10));
+                Color eventStart = NGUIText.ParseColor24(eventConfig.color[0], 0), eventEnd = NGUIText.ParseColor24(eventConfig.color[1], 0);
 
                 eventNameLabel.text = _eventEntity.eventName;
-                eventNameLabel.gradientTop = startxx;
-                eventNameLabel.gradientBottom = endxx;
+                eventNameLabel.gradientTop = eventStart;
+                eventNameLabel.gradientBottom = eventEnd;
 
                 // Same formula as for tasks, but over a span of 60 levels, so recruit odds fall
                 // four times more slowly with the level gap.

@@ -19,7 +19,7 @@ public class RandomMoveControler : SingletonMonoBehaviour<RandomMoveControler>
     public AnimationCurve moveCurve;
 
     private List<UISprite> usingList = new List<UISprite>();
-    private List<UISprite> poorList = new List<UISprite>();
+    private List<UISprite> poolList = new List<UISprite>();
 
     Vector3 endPoint;
 
@@ -71,10 +71,10 @@ public class RandomMoveControler : SingletonMonoBehaviour<RandomMoveControler>
     UISprite GetNewObj(Transform panel)
     {
 
-        if (poorList.Count > 0)
+        if (poolList.Count > 0)
         {
-            UISprite t = poorList[0];
-            poorList.RemoveAt(0);
+            UISprite t = poolList[0];
+            poolList.RemoveAt(0);
             usingList.Add(t);
             return t;
         }
@@ -130,7 +130,7 @@ public class RandomMoveControler : SingletonMonoBehaviour<RandomMoveControler>
         // Parked off-screen rather than disabled, and then returned to the pool for reuse.
         obj.transform.position = Vector3.one * 10000;
         usingList.Remove(sprite);
-        poorList.Add(sprite);
+        poolList.Add(sprite);
     }
 
 }

@@ -17,8 +17,8 @@ public class ScrollEventObj : UIDragDropItem
     public UISprite headicon_hear;
     public UISprite headicon_mouse;
     public UILabel hpLabel;
-    private Transform oldp;
-    private Vector3 oldVec3;
+    private Transform oldParent;
+    private Vector3 oldPosition;
     public ScrollEventControler.ScrollEventInfo info;
     public bool isDrag;
 
@@ -112,8 +112,8 @@ public class ScrollEventObj : UIDragDropItem
     {
         // Parent and position are saved before the base call, so the release can put the card
         // back.
-        oldp = transform.parent;
-        oldVec3 = transform.localPosition;
+        oldParent = transform.parent;
+        oldPosition = transform.localPosition;
         isDrag = true;
         base.OnDragStart();
     }
@@ -123,8 +123,8 @@ public class ScrollEventObj : UIDragDropItem
         // The card is restored to its saved place whatever surface it lands on.
         base.OnDragDropRelease(surface);
         NPCUIobj npcObj = surface != null ? surface.GetComponent<NPCUIobj>() : null;
-        transform.parent = oldp;
-        transform.localPosition = oldVec3;
+        transform.parent = oldParent;
+        transform.localPosition = oldPosition;
         // A drop on the child tagged NpcEventObj resolves to the NPCUIobj on its parent.
         if (surface != null && surface.CompareTag("NpcEventObj"))
         {

@@ -74,7 +74,7 @@ public class AccountFileInfo : Singleton<AccountFileInfo>
         File.WriteAllText(path, str);
     }
     
-    #region sturct
+    #region struct
     [Serializable]
     public class SettingInfo
     {

@@ -37,7 +37,7 @@ public class SrollEventPanel : MonoBehaviour
         {
             AddObj(_controler.eventinfos[i]);
         }
-        UpdateFunciton();
+        UpdateFunction();
     }
     public void RemoveObj(ScrollEventControler.ScrollEventInfo info)
     {
@@ -74,7 +74,7 @@ public class SrollEventPanel : MonoBehaviour
         objs.Add(temp);   // 将对象存储到列表
         EventManager.Instance.DispatchEvent(EventID.ScrollEventInfoAdd, temp);
     }
-    public void UpdateFunciton()
+    public void UpdateFunction()
     {
         for (int i = 0; i < objs.Count; i++)
         {
@@ -83,12 +83,12 @@ public class SrollEventPanel : MonoBehaviour
             {
                 // Unsigned subtraction, so creatTime must not be later than gameTime. At 90 ticks
                 // old a card sits near x = 0.
-                ulong tempt =  GameControler.Instance.gameTime - objs[i].info.creatTime;
-                // speed times speedX must be non-zero. t2 adds a fraction of a step on top of the
-                // whole elapsed ticks.
-                float t2 = GameControler.Instance.t / ((float)GameControler.Instance.speed * GameControler.Instance.speedX);
+                ulong passedDays = GameControler.Instance.gameTime - objs[i].info.creatTime;
+                // speed times speedX must be non-zero. stepFraction adds a fraction of a step on top
+                // of the whole elapsed ticks.
+                float stepFraction = GameControler.Instance.t / ((float)GameControler.Instance.speed * GameControler.Instance.speedX);
                 // randy gives each card its own vertical lane.
-                objs[i].transform.localPosition = Vector3.right * x + Vector3.left * (tempt * eachDistance + eachDistance * t2) + Vector3.up * objs[i].info.randy;
+                objs[i].transform.localPosition = Vector3.right * x + Vector3.left * (passedDays * eachDistance + eachDistance * stepFraction) + Vector3.up * objs[i].info.randy;
             }
         }
     }

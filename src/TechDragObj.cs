@@ -6,16 +6,16 @@ using UnityEngine;
 public class TechDragObj : UIDragDropItem
 {
     public int id;
-    private Transform oldp;
-    private Vector3 oldVec3;
+    private Transform oldParent;
+    private Vector3 oldPosition;
 
     /// <summary>
     /// Parent and position are saved before the base call, so the release can restore them.
     /// </summary>
     protected override void OnDragStart()
     {
-        oldp = transform.parent;
-        oldVec3 = transform.localPosition;
+        oldParent = transform.parent;
+        oldPosition = transform.localPosition;
         base.OnDragStart();
     }
 
@@ -23,7 +23,7 @@ public class TechDragObj : UIDragDropItem
     {
         base.OnDragDropRelease(surface);
         // 放下后回到原位置
-        transform.parent = oldp;
-        transform.localPosition = oldVec3;
+        transform.parent = oldParent;
+        transform.localPosition = oldPosition;
     }
 }

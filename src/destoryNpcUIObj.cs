@@ -6,12 +6,12 @@ using Utility;
 /// </summary>
 public class DestoryNpcUIObj : UIDragDropItem
 {
-    Transform oldp;
-    Vector3 oldVec3;
+    Transform oldParent;
+    Vector3 oldPosition;
     protected override void OnDragStart()
     {
-        oldp = transform.parent;
-        oldVec3 = transform.localPosition;
+        oldParent = transform.parent;
+        oldPosition = transform.localPosition;
         base.OnDragStart();
     }
     protected override void OnDragDropRelease(GameObject surface)
@@ -19,8 +19,8 @@ public class DestoryNpcUIObj : UIDragDropItem
         base.OnDragDropRelease(surface);
         NPCUIobj npcObj = surface != null ? surface.GetComponent<NPCUIobj>() : null;
         // Always snaps back to where the drag began, whether or not a hero was hit.
-        transform.parent = oldp;
-        transform.localPosition = oldVec3;
+        transform.parent = oldParent;
+        transform.localPosition = oldPosition;
         PowerGroupEntity groupEntity = GameControler.Instance.playerGroup;
         // The ContainsKey check means the remove and DestoryHero event happen only for heroes
         // still in the group.

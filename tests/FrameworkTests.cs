@@ -175,15 +175,15 @@ public class FrameworkTests
             }
         }
         CoroutineNodo node = new CoroutineNodo();
-        node.iem.Add(Routine(1).GetEnumerator());
-        node.iem.Add(Routine(3).GetEnumerator());
+        node.enumerators.Add(Routine(1).GetEnumerator());
+        node.enumerators.Add(Routine(3).GetEnumerator());
         node.Update();
         node.Update();
         Assert.Equal(3, steps);
-        Assert.Single(node.iem);
+        Assert.Single(node.enumerators);
         node.Update();
         node.Update();
-        Assert.Empty(node.iem);
+        Assert.Empty(node.enumerators);
     }
 
     [Fact]
