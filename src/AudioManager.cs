@@ -303,8 +303,7 @@ public class AudioManager : SingletonMonoBehaviour<AudioManager>
     {
         // The requested name is recorded before playing, so StopBgm stops by that name.
         m_currBGM = clipName;
-        AudionPlayElement ape = PlayBGMAudion(clipName);
-        return ape;
+        return PlayBGMAudion(clipName);
     }
 
     private AudionPlayElement PlayBGMAudion(string clipName)

@@ -34,7 +34,7 @@ public class GameStartPanel : MonoBehaviour
     {
         gameObject.SetActive(true);
         // Continue is offered only when a saved game exists.
-        continuGameBtn.gameObject.SetActive(AccountFileInfo.Instance.settingInfo.datainfo != null);
+        continuGameBtn.SetActive(AccountFileInfo.Instance.settingInfo.datainfo != null);
 
     }
     void ClosePanel()

@@ -113,8 +113,7 @@ public class MainPanel : UIPanelDecorator
         levelLabel.text = config.name;
         // A levelup of 0 or less marks the top rank: the bar is shown full and the label reads
         // MAX. This also keeps the division from being by zero.
-        float sliderValue = config.levelup > 0 ? (float)groupEntity.fames[config.effectPrestige] / config.levelup : 1f;
-        levelSlider.value = sliderValue;
+        levelSlider.value = config.levelup > 0 ? (float)groupEntity.fames[config.effectPrestige] / config.levelup : 1f;
         levelSliderLabel.text = config.levelup > 0 ? groupEntity.fames[config.effectPrestige] + "/" + config.levelup : "MAX";
         InitNpcs();
 

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UObject = UnityEngine.Object;
 
 public static class MethodExtensionForUnity
 {
@@ -17,7 +16,7 @@ public static class MethodExtensionForUnity
             }
             Behaviour behaviour = result as Behaviour;
             // Unity's == treats a destroyed object as null.
-            if(setEnable && (UObject)behaviour != (UObject)null)
+            if(setEnable && behaviour != null)
             {
                 behaviour.enabled = true;
             }

@@ -172,7 +172,7 @@ public class NPCUIobj : MonoBehaviour
                 // Chance shown for a task: with event level 20 and hero level 25, 100 - (0 / 15 *
                 // 100) = 100%. Each level of gap moves it by about 6.7 points, and the result is
                 // clamped to 0..100.
-                int prec = 100 - (int)(((float)_eventEntity.eventLevel - (float)owner.level + 5) / 15f * 100);
+                int prec = 100 - (int)((_eventEntity.eventLevel - owner.level + 5) / 15f * 100);
                 prec = Mathf.Clamp(prec, 0, 100);
                 eventLabelLabel.text = prec + "% ";
                 if (prec >= 70)
@@ -206,7 +206,7 @@ public class NPCUIobj : MonoBehaviour
 
                 // Same formula as for tasks, but over a span of 60 levels, so recruit odds fall
                 // four times more slowly with the level gap.
-                int prec = 100 - (int)(((float)_eventEntity.eventLevel - (float)owner.level + 5) / 60f * 100);
+                int prec = 100 - (int)((_eventEntity.eventLevel - owner.level + 5) / 60f * 100);
                 prec = Mathf.Clamp(prec, 0, 100);
                 eventLabelLabel.text = prec + "% ";
                 if (prec >= 70)
@@ -257,7 +257,7 @@ public class NPCUIobj : MonoBehaviour
         }
 
         if (_eventEntity.state != EventState.Out)
-            slider.value = Mathf.Clamp((float)_eventEntity.time / (float)_eventEntity.maxTime, 0, 1);
+            slider.value = Mathf.Clamp((float)_eventEntity.time / _eventEntity.maxTime, 0, 1);
 
 
         // Runs on every refresh while time equals maxTime, not only once, so the reward animation

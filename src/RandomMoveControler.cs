@@ -91,7 +91,7 @@ public class RandomMoveControler : SingletonMonoBehaviour<RandomMoveControler>
         // Random direction in the plane; normalized so the burst length comes only from
         // boomRandmRange.
         Vector3 randomBoom = new Vector3(UnityEngine.Random.value - 0.5f, UnityEngine.Random.value - 0.5f, 0).normalized;
-        Vector3 boomEndPoint = obj.transform.position + (Vector3)(randomBoom * (UnityEngine.Random.Range(boomRandmRange.x, boomRandmRange.y)));
+        Vector3 boomEndPoint = obj.transform.position + randomBoom * UnityEngine.Random.Range(boomRandmRange.x, boomRandmRange.y);
         // The control point is offset to the same side as the burst, so coins that burst left arc
         // in from the left.
         bool isleft = randomBoom.x < 0;

@@ -143,14 +143,12 @@ public class ScrollEventControler
             talent = UnityEngine.Random.Range(1, GameControler.Instance.playerGroup.groupLevel * 10 + 51);
         }
         NpcEntity hero = new NpcEntity(GameControler.Instance.playerGroup, talent, 1);
-        EventEntity entity = new EventEntity(null, EventState.Recruit, 0, hero);
-        return entity;
+        return new EventEntity(null, EventState.Recruit, 0, hero);
     }
     EventEntity CreatTraining()
     {
         // Integer range, so cost is 3..9.
         int cost = UnityEngine.Random.Range(3, 10);
-        EventEntity entity = new EventEntity(null, EventState.Training, cost);
-        return entity;
+        return new EventEntity(null, EventState.Training, cost);
     }
 }

@@ -18,12 +18,12 @@ public class SrollEventPanel : MonoBehaviour
 
     float eachDistance;
     ScrollEventControler _controler { get { return GameControler.Instance.scrollEventControler; } }
-    int destoryTime { get { return 180; } }
+    int destoryTime { get { return ScrollEventControler.destoryTime; } }
 
     public void InitPanel()
     {
         // Distance per game tick: with x = 400 over 180 ticks, 800 / 180 ≈ 4.44.
-        eachDistance = (float)(x * 2) /(float) destoryTime;
+        eachDistance = (float)(x * 2) / destoryTime;
 
         for (int i = 0; i < objs.Count; i++)
         {
@@ -86,7 +86,7 @@ public class SrollEventPanel : MonoBehaviour
                 ulong passedDays = GameControler.Instance.gameTime - objs[i].info.creatTime;
                 // speed times speedX must be non-zero. stepFraction adds a fraction of a step on top
                 // of the whole elapsed ticks.
-                float stepFraction = GameControler.Instance.t / ((float)GameControler.Instance.speed * GameControler.Instance.speedX);
+                float stepFraction = GameControler.Instance.t / (GameControler.Instance.speed * GameControler.Instance.speedX);
                 // randy gives each card its own vertical lane.
                 objs[i].transform.localPosition = Vector3.right * x + Vector3.left * (passedDays * eachDistance + eachDistance * stepFraction) + Vector3.up * objs[i].info.randy;
             }

@@ -28,7 +28,7 @@ public class TechObj : MonoBehaviour
     {
         if (owner != null)
         {
-            slider.value = (float)owner.eventEntity.time / (float)owner.eventEntity.maxTime;
+            slider.value = (float)owner.eventEntity.time / owner.eventEntity.maxTime;
         }
         else
         {
@@ -45,7 +45,7 @@ public class TechObj : MonoBehaviour
         {
             // Level maps to a config key clamped to 1..10: level 25 gives 3. color needs at least
             // two entries.
-            Excel2Json.LevelAttributeConfig configData = ConfigDataManager.Instance.GetConfigData<Excel2Json.LevelAttributeConfig>((Mathf.Clamp(owner.level / 10 + 1, 1, 10)));
+            Excel2Json.LevelAttributeConfig configData = ConfigDataManager.Instance.GetConfigData<Excel2Json.LevelAttributeConfig>(Mathf.Clamp(owner.level / 10 + 1, 1, 10));
             heroLabel.text = owner.level.ToString();
             heroLabel.gradientTop = NGUIText.ParseColor24(configData.color[0], 0);
             heroLabel.gradientBottom = NGUIText.ParseColor24(configData.color[1], 0);
@@ -66,7 +66,7 @@ public class TechObj : MonoBehaviour
             headicon_bg.color = owner.backColor;
             // Uses the same sprite naming as recruit cards: male with hearid 3 gives
             // "HeadIcon_b3".
-            headicon_hear.spriteName = "HeadIcon_" + ((owner.isman ? "b" : "g")) + owner.hearid;
+            headicon_hear.spriteName = "HeadIcon_" + (owner.isman ? "b" : "g") + owner.hearid;
             headicon_hear.color = owner.hearColor;
             headicon_mouse.spriteName = "HeadIcon_m" + owner.mouseid;
         }
